@@ -1,0 +1,53 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Xml.Linq;
+using CallNuber;
+using Xunit;
+
+public class CallnumberTests
+{
+    [Fact]
+    public void CreatXmlWritesTheKeshiAndCapsTheWaitingListAtTen()
+    {
+        List<string> waiting = Enumerable.Range(1, 15).Select(i => "P" + i).ToList();
+        XElement keshi = XElement.Parse(new Callnumber().CreatXml("A001", "张三", "内科", waiting, new DateTime(2026, 12, 23, 9, 5, 7))).Element("keshi");
+        Assert.Equal("内科", keshi.Attribute("ksname").Value);
+        Assert.Equal("2026-12-23 09:05:07", keshi.Element("currentTime").Value);
+        Assert.Equal("A001", keshi.Element("callnum").Value);
+        Assert.Equal(new[] { "张三" }.Concat(waiting.Take(10)), keshi.Elements("paint").Select(p => p.Value));
+    }
+
+    [Fact]
+    public async Task SendContentToXiaoMiSendsTheCommandLineAndReturnsZero()
+    {
+        XElement setting = XElement.Load(Path.Combine(AppContext.BaseDirectory, "VoiceSetting.xml"));
+        TcpListener listener = new TcpListener(IPAddress.Parse(setting.Element("ServiceIp").Value), int.Parse(setting.Element("Port").Value));
+        listener.Start();
+        try
+        {
+            Task<string> device = Task.Run(() =>
+            {
+                using TcpClient client = listener.AcceptTcpClient();
+                string line = new StreamReader(client.GetStream(), Encoding.UTF8).ReadLine();
+                client.GetStream().Write(Encoding.UTF8.GetBytes("good"));
+                return line;
+            });
+            Callnumber callnumber = new Callnumber();
+            List<string> waiting = new List<string> { "李四", "王五" };
+            DateTime time = new DateTime(2026, 12, 23, 9, 30, 0);
+            Assert.Equal("0", callnumber.SendContentToXiaoMi("A001", "张三", "内科", waiting, time));
+            Assert.Equal(callnumber.CreatCommand(callnumber.CreatXml("A001", "张三", "内科", waiting, time)), await device);
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
+
+    [Fact]
+    public void SendContentToXiaoMiThrowsWhenNothingListens()
+    {
+        Assert.Throws<SocketException>(() => new Callnumber().SendContentToXiaoMi("A001", "张三", "内科", new List<string>(), DateTime.Now));
+    }
+}
