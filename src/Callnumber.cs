@@ -62,9 +62,9 @@ namespace CallNuber
         public String CreatCommand(String content)
         {
             String Command;
-            // The length counts the XML's characters before the next line strips its line breaks.
+            // The XML's line breaks are stripped first, so the length counts what is sent.
+            content = content.Replace(Environment.NewLine, "");
             Command = "BEGIN|CALLNUMBER|" + content.Length.ToString() + "|" + content + "|END";
-            Command = Command.Replace("\r\n", "");
             return Command;
         }
 

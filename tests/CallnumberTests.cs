@@ -1,6 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using CallNuber;
 using Xunit;
@@ -19,6 +19,16 @@ public class CallnumberTests
     }
 
     [Fact]
+    public void CreatCommandIsOneLineWhoseLengthFieldCountsItsXml()
+    {
+        Callnumber callnumber = new Callnumber();
+        string command = callnumber.CreatCommand(callnumber.CreatXml("A001", "张三", "内科", new List<string> { "李四" }, DateTime.Now));
+        Match frame = Regex.Match(command, @"^BEGIN\|CALLNUMBER\|(\d+)\|(.*)\|END$", RegexOptions.Singleline);
+        Assert.DoesNotContain("\n", command);
+        Assert.Equal(frame.Groups[2].Length.ToString(), frame.Groups[1].Value);
+    }
+
+    [Fact]
     public async Task SendContentToXiaoMiSendsTheCommandLineAndReturnsZero()
     {
         XElement setting = XElement.Load(Path.Combine(AppContext.BaseDirectory, "VoiceSetting.xml"));
@@ -29,8 +39,8 @@ public class CallnumberTests
             Task<string> device = Task.Run(() =>
             {
                 using TcpClient client = listener.AcceptTcpClient();
-                string line = new StreamReader(client.GetStream(), Encoding.UTF8).ReadLine();
-                client.GetStream().Write(Encoding.UTF8.GetBytes("good"));
+                string line = new StreamReader(client.GetStream()).ReadLine();
+                client.GetStream().Write("OK"u8);
                 return line;
             });
             Callnumber callnumber = new Callnumber();
