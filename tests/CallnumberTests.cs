@@ -32,27 +32,20 @@ public class CallnumberTests
     public async Task SendContentToXiaoMiSendsTheCommandLineAndReturnsZero()
     {
         XElement setting = XElement.Load(Path.Combine(AppContext.BaseDirectory, "VoiceSetting.xml"));
-        TcpListener listener = new TcpListener(IPAddress.Parse(setting.Element("ServiceIp").Value), int.Parse(setting.Element("Port").Value));
+        using TcpListener listener = new TcpListener(IPAddress.Parse(setting.Element("ServiceIp").Value), int.Parse(setting.Element("Port").Value));
         listener.Start();
-        try
+        Task<string> device = Task.Run(() =>
         {
-            Task<string> device = Task.Run(() =>
-            {
-                using TcpClient client = listener.AcceptTcpClient();
-                string line = new StreamReader(client.GetStream()).ReadLine();
-                client.GetStream().Write("OK"u8);
-                return line;
-            });
-            Callnumber callnumber = new Callnumber();
-            List<string> waiting = new List<string> { "李四", "王五" };
-            DateTime time = new DateTime(2026, 12, 23, 9, 30, 0);
-            Assert.Equal("0", callnumber.SendContentToXiaoMi("A001", "张三", "内科", waiting, time));
-            Assert.Equal(callnumber.CreatCommand(callnumber.CreatXml("A001", "张三", "内科", waiting, time)), await device);
-        }
-        finally
-        {
-            listener.Stop();
-        }
+            using TcpClient client = listener.AcceptTcpClient();
+            string line = new StreamReader(client.GetStream()).ReadLine();
+            client.GetStream().Write("OK"u8);
+            return line;
+        });
+        Callnumber callnumber = new Callnumber();
+        List<string> waiting = new List<string> { "李四" };
+        DateTime time = DateTime.Today;
+        Assert.Equal("0", callnumber.SendContentToXiaoMi("A001", "张三", "内科", waiting, time));
+        Assert.Equal(callnumber.CreatCommand(callnumber.CreatXml("A001", "张三", "内科", waiting, time)), await device);
     }
 
     [Fact]
