@@ -70,7 +70,7 @@ namespace CallNuber
 
         public void SendCommand(String command)
         {
-            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            using Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             socket.Connect(xiaomiIp, xiaomiPort);
             StringBuilder sb = new StringBuilder();
             sb.AppendLine(command);
