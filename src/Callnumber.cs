@@ -24,8 +24,8 @@ namespace CallNuber
             // A missing file, a missing ServiceIp or Port element, or a non-numeric port makes the
             // constructor throw.
             XElement Setting = XElement.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"VoiceSetting.xml"));
-            xiaomiIp = Setting.Element("ServiceIp").Value.ToString();
-            xiaomiPort = Convert.ToInt32(Setting.Element("Port").Value.ToString());
+            xiaomiIp = Setting.Element("ServiceIp").Value;
+            xiaomiPort = Convert.ToInt32(Setting.Element("Port").Value);
         }
 
         public String SendContentToXiaoMi(string callnumContent, string examPaintName, string ksName, List<string> paintNameList, DateTime currentTime)
